@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Security.Principal;
 using CSLA;
-using CSLA.Config;
 
 using OblaVo.CommonInterfaces;
 using OblaVo.CSLAUtils.SessionExceptions;

@@ -359,6 +359,8 @@ namespace OblaVo.CSLAUtils.Session
                 }
             } while (!hashMonitorAcquired);
 
+            try
+            {
 			CachedObject value = null;
             bool cacheMonitorAcquired = false;
 			do
@@ -397,6 +399,11 @@ namespace OblaVo.CSLAUtils.Session
 			{
 				System.Threading.Monitor.Exit(value);
 			}
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(cache);
+            }
 		}
 
         private static bool IsObjectInCache(CachedObject cacheItemBeforeLock)
@@ -416,7 +423,7 @@ namespace OblaVo.CSLAUtils.Session
                 // 
                 // If by the time this method is next run the GC has still not run
                 // we will compact it, but this COULD be very late.
-                if (!gcIndicator.IsAlive && mLiveRecords.Count % 10 != 0)
+                if (gcIndicator.IsAlive && mLiveRecords.Count % 10 != 0)
                 {
                     gcIndicator.Target = 1;
 

@@ -222,6 +222,8 @@ namespace OblaVo.CSLAUtils.Session
 
 		private static Session2 mSession;
 
+		private static readonly object mSessionLock = new object();
+
 		/// <summary>
 		/// Get the location parameter specified in the application configuration.
 		/// </summary>
@@ -914,17 +916,17 @@ namespace OblaVo.CSLAUtils.Session
 		{
 			get
 			{
-				// Interlocked keeps the decrement atomic, but the value is read back separately,
-				// so two threads can get the same ID.
-				Interlocked.Decrement(ref mNewID);
-				return mNewID;
+				// The decremented value is returned by the same atomic operation, so no two
+				// threads get the same ID.
+				return Interlocked.Decrement(ref mNewID);
 			}
 		}
 
 		public static Session2 Instance()
 		{
-			// Not thread-safe: concurrent first calls may each build a session, and the last
-			// assignment wins.
+			// The lock makes concurrent first calls build one session between them.
+			lock (mSessionLock)
+			{
 			if (mSession == null)
 			{
 				// Any Location other than exactly "Client", including a missing setting, gives a
@@ -937,6 +939,7 @@ namespace OblaVo.CSLAUtils.Session
 				{
 					mSession = new ServerSession();
 				}
+			}
 			}
 
 			return mSession;

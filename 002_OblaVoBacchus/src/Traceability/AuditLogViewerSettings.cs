@@ -1,11 +1,8 @@
 using System;
 using System.Xml;
 using CSLA;
-using OblaVo.Bacchus.QueryProviders;
 using OblaVo.Bacchus.BusinessObjects.Common;
-using OblaVo.Bacchus.BusinessObjects.Common.Search;
 using OblaVo.CSLAUtils.Session;
-using OblaVo.Bacchus.ObjectPortal;
 
 namespace OblaVo.Bacchus.Traceability
 {

@@ -4,7 +4,6 @@ using System.Collections;
 using CSLA;
 using CSLA.Data;
 using GotDotNet.ApplicationBlocks.Data;
-using OblaVo.Bacchus.QueryProviders;
 using OblaVo.Bacchus.BusinessObjects.Common;
 using OblaVo.CSLAUtils.Session;
 using OblaVo.Filters.Conditions;

@@ -182,10 +182,11 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 				using (SafeDataReader reader = 
 						   new SafeDataReader(helper.ExecuteReader(conn, CommandType.Text, sql,p)))
 				{
-					// The result of Read is ignored, so an ID with no row makes the GetString call
-					// below run on a reader that has no current row.
-					reader.Read();
-					Fetch(reader,0);
+					// An ID with no row leaves Details empty.
+					if (reader.Read())
+					{
+						Fetch(reader,0);
+					}
 				}
 			}
 

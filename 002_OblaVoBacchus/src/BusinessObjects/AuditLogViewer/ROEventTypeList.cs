@@ -7,7 +7,6 @@ using CSLA.Data;
 using OblaVo.CSLAUtils.Session;
 using GotDotNet.ApplicationBlocks.Data;
 using OblaVo.Bacchus.BusinessObjects.Common;
-using OblaVo.Bacchus.BusinessObjects.Security;
 using OblaVo.Bacchus.ServiceClient;
 using System.Text.RegularExpressions;
 using OblaVo.Bacchus.Traceability;
@@ -192,19 +191,18 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 		{
 			foreach (ROEventType et in List)
 			{
-				// Because of how the parentheses fall, an item whose ActionSubType equals
-				// actionSubTypes matches whatever its module, action or class. Otherwise the item
-				// needs sub type 0, the same action type, and a matching module and class, where 0
-				// in either one matches any value. The first match in list order is returned.
-				if (((( et.ModuleID == moduleID)||(et.ModuleID==0))
+				// The item needs the same action type, a matching module and class, where 0 in
+				// either one matches any value, and sub type 0 or the queried sub type. The first
+				// match in list order is returned.
+				if ((( et.ModuleID == moduleID)||(et.ModuleID==0))
 					/* Action performed on a given module (ModuleID) or in general)*/
 					&&
 					((et.ActionType == actionType)
 					&&
 					((et.ClassType == classType)||(et.ClassType==0))
 					/* Same performed on a given class type (ClassType) or to all class type*/
-					&&(et.ActionSubType==0)))
-					||(et.ActionSubType==actionSubTypes))
+					&&((et.ActionSubType==0)
+					||(et.ActionSubType==actionSubTypes))))
 					/*Or additional attribute value defining the event, then return it*/
 					return et;
 			}

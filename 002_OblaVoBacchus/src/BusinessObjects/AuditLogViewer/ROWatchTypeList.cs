@@ -7,7 +7,6 @@ using CSLA.Data;
 using OblaVo.CSLAUtils.Session;
 using GotDotNet.ApplicationBlocks.Data;
 using OblaVo.Bacchus.BusinessObjects.Common;
-using OblaVo.Bacchus.BusinessObjects.Security;
 using OblaVo.Bacchus.ServiceClient;
 using System.Collections;
 using System.Text.RegularExpressions;
