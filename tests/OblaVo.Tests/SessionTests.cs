@@ -179,12 +179,18 @@ namespace OblaVo.Tests
 			ObjectRegistry registry = new ObjectRegistry();
 			Item item = new Item(1, "item");
 			registry.Add(item);
-			Thread reader = new Thread(delegate() { registry.GetData(typeof(Item), 1); });
+			ManualResetEvent read = new ManualResetEvent(false);
+			ManualResetEvent done = new ManualResetEvent(false);
+			Thread reader = new Thread(delegate() { registry.GetData(typeof(Item), 1); read.Set(); done.WaitOne(); });
 			reader.Start();
-			reader.Join();
+			read.WaitOne();
 
-			Task add = Task.Run(delegate { registry.Add(new Item(1, "changed")); });
-			Assert.True(add.Wait(5000), "Add blocked after GetData on another thread");
+			Thread adder = new Thread(delegate() { registry.Add(new Item(1, "changed")); });
+			adder.IsBackground = true;
+			adder.Start();
+			bool added = adder.Join(5000);
+			done.Set();
+			Assert.True(added, "Add blocked after GetData on another thread");
 			Assert.Equal("changed", item.Name);
 		}
 
