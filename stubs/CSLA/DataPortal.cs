@@ -15,16 +15,12 @@ namespace CSLA
 
 		public static object Fetch(CriteriaBase criteria)
 		{
-			object obj = Activator.CreateInstance(criteria.ObjectType, true);
-			CallMethod(obj, "DataPortal_Fetch", criteria);
-			return obj;
+			return CreateAndCall(criteria, "DataPortal_Fetch");
 		}
 
 		public static object Create(CriteriaBase criteria)
 		{
-			object obj = Activator.CreateInstance(criteria.ObjectType, true);
-			CallMethod(obj, "DataPortal_Create", criteria);
-			return obj;
+			return CreateAndCall(criteria, "DataPortal_Create");
 		}
 
 		public static object Update(object obj)
@@ -51,6 +47,17 @@ namespace CSLA
 					callback.OnDeserialization(null);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Makes the object the criteria name through its non-public constructor and hands it the
+		/// criteria.
+		/// </summary>
+		private static object CreateAndCall(CriteriaBase criteria, string methodName)
+		{
+			object obj = Activator.CreateInstance(criteria.ObjectType, true);
+			CallMethod(obj, methodName, criteria);
+			return obj;
 		}
 
 		private static void CallMethod(object obj, string methodName, params object[] args)

@@ -1,6 +1,6 @@
 // Stand-in for Genuine Channels, the remoting transport: the security session parameters that a
 // remote call made inside a SecurityContextKeeper block runs under. A plain stand-in: the data portal
-// runs in this process, so nothing is sent and the keeper only holds its parameters until disposed.
+// runs in this process, so nothing is sent and the keeper has nothing to do.
 using System;
 
 namespace Belikov.GenuineChannels.Security
@@ -13,14 +13,13 @@ namespace Belikov.GenuineChannels.Security
 	public class SecuritySessionParameters
 	{
 		private string mName;
-		private SecuritySessionAttributes mAttributes;
-		private TimeSpan mTimeout;
 
+		/// <summary>
+		/// Only the name is kept: with no remote call, the attributes and timeout have nothing to act on.
+		/// </summary>
 		public SecuritySessionParameters(string name, SecuritySessionAttributes attributes, TimeSpan timeout)
 		{
 			mName = name;
-			mAttributes = attributes;
-			mTimeout = timeout;
 		}
 
 		public string Name
@@ -39,18 +38,17 @@ namespace Belikov.GenuineChannels.Security
 			new SecuritySessionParameters("Default", SecuritySessionAttributes.None, TimeSpan.FromMinutes(2));
 	}
 
+	/// <summary>
+	/// Marks the block whose remote calls run under the parameters; here there are none to mark.
+	/// </summary>
 	public class SecurityContextKeeper : IDisposable
 	{
-		private SecuritySessionParameters mParameters;
-
 		public SecurityContextKeeper(SecuritySessionParameters parameters)
 		{
-			mParameters = parameters;
 		}
 
 		public void Dispose()
 		{
-			mParameters = null;
 		}
 	}
 }
