@@ -80,12 +80,13 @@ namespace OblaVo.Bacchus.Messaging.ServerInterface
     }
 
     /// <summary>
-    /// Equality only compares the hash codes of the ToString text, so ConnectionID plays no part in
+    /// Equality compares the ToString text of two connection infos, so ConnectionID plays no part in
     /// it.
     /// </summary>
     public override bool Equals(object obj)
     {
-      return obj != null && GetHashCode() == obj.GetHashCode();
+      ConnectionInfo other = obj as ConnectionInfo;
+      return other != null && ToString() == other.ToString();
     }
     #endregion
 

@@ -97,15 +97,17 @@ namespace OblaVo.CSLAUtils.Session
 		/// </summary>
 		public void Refresh()
 		{
-			if (this.ReferencedObject != null)
+			// Held in a local so the target cannot be collected between the check and the lock.
+			object target = this.ReferencedObject;
+			if (target != null)
 			{
 				// Locks on the target so Refresh and Replace on the same cached object do not
 				// interleave.
-				lock (this.ReferencedObject)
+				lock (target)
 				{
-					if (this.ReferencedObject is ICachable)
+					if (target is ICachable)
 					{
-						((ICachable)this.ReferencedObject).Refresh();
+						((ICachable)target).Refresh();
 					}
 				}
 			}
@@ -119,14 +121,15 @@ namespace OblaVo.CSLAUtils.Session
 		public void Replace(BusinessBase obj)
 		{
 			// When the target has been collected, the new object becomes the tracked one instead
-			// of being copied.
-			if (this.ReferencedObject != null)
+			// of being copied. The local keeps the target alive between the check and the lock.
+			object target = this.ReferencedObject;
+			if (target != null)
 			{
-				lock (this.ReferencedObject)
+				lock (target)
 				{
 					if (obj != null)
 					{
-						ICachable referencedICachable = (this.ReferencedObject as ICachable);
+						ICachable referencedICachable = (target as ICachable);
 
 						if (referencedICachable != null)
 						{

@@ -323,9 +323,7 @@ namespace OblaVo.CSLAUtils.Session
 				}
 			}
 
-			// list maybe null...but we do not care here
-			this.OnListFetched(list);
-
+			// ListFetched was raised by GetList where the fetch ran.
 			return list;
 		}
 
@@ -448,9 +446,7 @@ namespace OblaVo.CSLAUtils.Session
 				
 			}
 
-			// obj may be null...but we don't care here
-			this.OnObjectFetched(obj); 
-
+			// ObjectFetched was raised by GetObject where the fetch ran.
 			return obj;
 		}
 		// Paging
@@ -675,9 +671,7 @@ namespace OblaVo.CSLAUtils.Session
 					throw;
 				}
 			}
-			// obj may be null...we don't care here
-			this.OnObjectCreated(obj);
-
+			// ObjectCreated was raised by NewObject where the create ran.
 			return obj;
 		}
 		
@@ -765,9 +759,8 @@ namespace OblaVo.CSLAUtils.Session
 					throw;
 				}
 			}
-			// obj may be null...we don't care here.
-			this.OnObjectSaved(obj);
-
+			// ObjectSaved was raised by SaveObject where the save ran, and not for a handled
+			// concurrency failure.
 			return obj;
 		}
 		

@@ -1,5 +1,5 @@
-// Stand-in for the GotDotNet ADO.NET data access application block: runs a command on a connection
-// the caller has opened, whatever its provider.
+// Stand-in for the GotDotNet ADO.NET data access application block: its one helper, for the MySql
+// provider alias, runs a command on a connection the caller has opened.
 using System;
 using System.Data;
 
@@ -12,17 +12,19 @@ namespace GotDotNet.ApplicationBlocks.Data
 		}
 
 		/// <summary>
-		/// The helper works through the connection it is given, so every provider alias gets the same
-		/// helper.
+		/// The helper of the provider alias; this stand-in serves the MySql alias alone.
 		/// </summary>
 		public static AdoHelper CreateHelper(string providerAlias)
 		{
+			if (providerAlias != "MySql")
+			{
+				throw new ArgumentException("No helper is configured for the provider alias: " + providerAlias);
+			}
 			return new AdoHelper();
 		}
 
 		/// <summary>
-		/// Runs the command on the connection. Each parameter is copied, by name and value, into one
-		/// made by the connection's own command, so a parameter of another provider can be passed.
+		/// Runs the command, with the parameters of the connection's provider, on the connection.
 		/// </summary>
 		public IDataReader ExecuteReader(IDbConnection connection, CommandType commandType, string commandText,
 			params IDataParameter[] commandParameters)
@@ -30,11 +32,8 @@ namespace GotDotNet.ApplicationBlocks.Data
 			IDbCommand command = connection.CreateCommand();
 			command.CommandType = commandType;
 			command.CommandText = commandText;
-			foreach (IDataParameter source in commandParameters)
+			foreach (IDataParameter parameter in commandParameters)
 			{
-				IDbDataParameter parameter = command.CreateParameter();
-				parameter.ParameterName = source.ParameterName;
-				parameter.Value = source.Value;
 				command.Parameters.Add(parameter);
 			}
 			return command.ExecuteReader();

@@ -77,6 +77,8 @@ namespace OblaVo.Tests
 
 			clone.Culture = "fr-FR";
 			Assert.False(info.Equals(clone));
+			// Its own text hashes alike but is no connection info.
+			Assert.False(info.Equals(info.ToString()));
 		}
 	}
 }

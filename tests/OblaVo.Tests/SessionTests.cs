@@ -50,10 +50,9 @@ namespace OblaVo.Tests
 			Item asyncCreated = (Item)session.EndNewObject(session.BeginNewObject(new ItemCriteria(typeof(Item), 0), null, null));
 			Assert.Equal("saved", ((Item)session.EndSaveObject(session.BeginSaveObject(asyncCreated, null, null))).Name);
 
-			// An asynchronous call raises its event where it runs, and again in its End method.
+			// An asynchronous call raises its event once, where it runs.
 			Assert.Equal(new string[] { "list 3", "fetched fetched 7", "fetched fetched 8", "created new", "saved saved",
-				"list 2", "list 2", "fetched fetched 9", "fetched fetched 9", "created new", "created new",
-				"saved saved", "saved saved" }, events.ToArray());
+				"list 2", "fetched fetched 9", "created new", "saved saved" }, events.ToArray());
 		}
 
 		[Fact]
@@ -143,6 +142,10 @@ namespace OblaVo.Tests
 			// A handled ConcurrencyException returns the object the save was made on.
 			Item conflicting = new Item(4, "conflict");
 			Assert.Same(conflicting, session.SaveObject(conflicting));
+			int saved = 0;
+			session.ObjectSaved += delegate { saved++; };
+			Assert.Same(conflicting, session.EndSaveObject(session.BeginSaveObject(conflicting, null, null)));
+			Assert.Equal(0, saved);
 		}
 
 		[Fact]

@@ -171,11 +171,11 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 		    using (IDbConnection cnn = DataAccess.ConnectionFactory.GetConnection(connectionString, dbType))
 		    {
 		        cnn.Open();
-		        Fetch(cnn, crit);
+		        Fetch(cnn, crit, dbType);
 		    }
 		}
 
-		private void Fetch(IDbConnection conn, Criteria crit)
+		private void Fetch(IDbConnection conn, Criteria crit, string dbType)
 		{
 			Locked = false;
 			
@@ -184,7 +184,7 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 			string SelectCommand = SQLBuilder.BuildSql("ROAuditLogEntry",
                 crit.SearchCondition, GetSelectFields());
 
-			AdoHelper ah = AdoHelper.CreateHelper(Provider);
+			AdoHelper ah = AdoHelper.CreateHelper(dbType);
             
          // Build the DataTable
 			DataTable tbl = new DataTable();
@@ -259,8 +259,9 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
                 };
             };
 
-            // Call callback at the end
-            crit.PagingCallbackObject.NextPage(entryList, i, ref cancelNext);
+            // Call callback for the last, partial page, unless paging was cancelled
+            if (!cancelNext && entryList.Count > 0)
+                crit.PagingCallbackObject.NextPage(entryList, i, ref cancelNext);
         }
 
 		[Serializable()] 
@@ -313,7 +314,7 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
         /// The IDs are joined with OR into one query. An empty or null array gives no conditions,
         /// or throws.
         /// </summary>
-        private void Fetch(IDbConnection con, Criteria crit)
+        private void Fetch(IDbConnection con, Criteria crit, string dbType)
         {
             Conjunction crit2 = new Conjunction();
             crit2.Junction = Junction.OR;
@@ -327,7 +328,7 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
             string SelectCommand = SQLBuilder.BuildSql("ROAuditLogEntry",
                 crit2, GetSelectFields());
 
-            AdoHelper ah = AdoHelper.CreateHelper(Provider);
+            AdoHelper ah = AdoHelper.CreateHelper(dbType);
 
             Locked = false;
 
@@ -361,7 +362,7 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
             using (IDbConnection cnn = DataAccess.ConnectionFactory.GetConnection(connectionString, dbType))
             {
                 cnn.Open();
-                Fetch(cnn, crit);
+                Fetch(cnn, crit, dbType);
             }
         }
 

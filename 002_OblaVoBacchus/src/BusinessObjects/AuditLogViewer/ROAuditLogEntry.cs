@@ -494,7 +494,7 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 			{
 				conn.Open();
 			
-				AdoHelper helper = AdoHelper.CreateHelper(base.Provider);
+				AdoHelper helper = AdoHelper.CreateHelper(providerName);
 				using (SafeDataReader reader = 
 						   new SafeDataReader(helper.ExecuteReader(conn, CommandType.Text, sql)))
 				{

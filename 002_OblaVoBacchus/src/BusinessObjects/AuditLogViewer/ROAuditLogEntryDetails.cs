@@ -4,7 +4,6 @@ using CSLA.Data;
 using OblaVo.CSLAUtils.Session;
 using System.Data;
 using GotDotNet.ApplicationBlocks.Data;
-using System.Data.SqlClient;
 
 using OblaVo.Bacchus.BusinessObjects.Common;
 using OblaVo.Bacchus.ServiceClient;
@@ -168,17 +167,16 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 			// The ID is passed as a parameter, never concatenated into the SQL text.
 			string sql = "SELECT Details FROM LogEntries WHERE ID = @ID";
 			Criteria c = criteria as Criteria;
-			SqlParameter p = new SqlParameter("@ID", SqlDbType.Int);
-			p.Value = c.LogEntryID;
 
 			ServiceClient.ApplicationServerClientProxy.DefaultInstance().GetAuditLogSettings(
 				IdentityUtils.GetCurrentUserConnectionID(), out returnData,out connectionString,out providerName);
+			IDataParameter p = DataAccess.ConnectionFactory.GetParameter("@ID", c.LogEntryID, null, providerName);
 						
 			using (IDbConnection conn = DataAccess.ConnectionFactory.GetConnection(connectionString,providerName))
 			{
 				conn.Open();
 
-				AdoHelper helper = AdoHelper.CreateHelper(base.Provider);
+				AdoHelper helper = AdoHelper.CreateHelper(providerName);
 				using (SafeDataReader reader = 
 						   new SafeDataReader(helper.ExecuteReader(conn, CommandType.Text, sql,p)))
 				{

@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using CSLA;
 
 namespace OblaVo.Bacchus.BusinessObjects.Common
@@ -20,14 +19,6 @@ namespace OblaVo.Bacchus.BusinessObjects.Common
 		protected void SetID(int id)
 		{
 			mID = id;
-		}
-
-		/// <summary>
-		/// The data provider alias of the application's configuration (appSettings "Provider").
-		/// </summary>
-		protected string Provider
-		{
-			get { return ConfigurationManager.AppSettings["Provider"]; }
 		}
 
 		/// <summary>
@@ -53,14 +44,6 @@ namespace OblaVo.Bacchus.BusinessObjects.Common
 	[Serializable]
 	public abstract class BacchusReadOnlyCollectionBase : CSLA.ReadOnlyCollectionBase
 	{
-		/// <summary>
-		/// The data provider alias of the application's configuration (appSettings "Provider").
-		/// </summary>
-		protected string Provider
-		{
-			get { return ConfigurationManager.AppSettings["Provider"]; }
-		}
-
 		/// <summary>
 		/// Invoked by the DataPortal to fill the list.
 		/// </summary>
