@@ -2,7 +2,7 @@
 # Builds the three libraries and runs every test:   bash build.sh
 # Builds and runs the example program:              bash build.sh example
 # Installs mono-devel and mariadb-server when they are missing, starts MariaDB on 127.0.0.1 and
-# loads the audit log schema (002_OblaVoBacchus/sql/schema.sql).
+# loads the audit log schema (OblaVo.Bacchus/sql/schema.sql).
 set -euo pipefail
 cd "$(dirname "$0")"
 
@@ -44,7 +44,7 @@ load_schema() {
     GRANT ALL ON $DB.* TO '$DB_USER'@'localhost';
     GRANT ALL ON $DB.* TO '$DB_USER'@'127.0.0.1';"
   if [ -z "$($SUDO mysql -uroot -N -e "SHOW TABLES FROM $DB LIKE 'LogEntries'")" ]; then
-    mysql -h127.0.0.1 -u"$DB_USER" -p"$DB_PASSWORD" "$DB" < 002_OblaVoBacchus/sql/schema.sql
+    mysql -h127.0.0.1 -u"$DB_USER" -p"$DB_PASSWORD" "$DB" < OblaVo.Bacchus/sql/schema.sql
   fi
 }
 
