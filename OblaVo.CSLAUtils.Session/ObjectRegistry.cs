@@ -361,44 +361,44 @@ namespace OblaVo.CSLAUtils.Session
 
             try
             {
-			CachedObject value = null;
-            bool cacheMonitorAcquired = false;
-			do
-			{
-
-			    lock (cache.SyncRoot)
-				{
-                    value = (CachedObject)cache[key];
-
-                    // could do while here but that would hold a full lock on the cache which is bad
-                    if (IsObjectInCache(value))
-					    return null;
-
-                    cacheMonitorAcquired = System.Threading.Monitor.TryEnter(value);
-				}
-
-                if (!cacheMonitorAcquired)
+                CachedObject value = null;
+                bool cacheMonitorAcquired = false;
+                do
                 {
-                    // wait a few ms for the marshaller to be initialised
-                    System.Threading.Thread.Sleep(0);
+
+                    lock (cache.SyncRoot)
+                    {
+                        value = (CachedObject)cache[key];
+
+                        // could do while here but that would hold a full lock on the cache which is bad
+                        if (IsMissingFromCache(value))
+                            return null;
+
+                        cacheMonitorAcquired = System.Threading.Monitor.TryEnter(value);
+                    }
+
+                    if (!cacheMonitorAcquired)
+                    {
+                        // wait a few ms for the marshaller to be initialised
+                        System.Threading.Thread.Sleep(0);
+                    }
+                } while (!cacheMonitorAcquired);
+
+                try
+                {
+                    if (!value.IsAlive)
+                    {
+                        // Collected entries are removed as soon as they are seen.
+                        cache.Remove(key);
+                        return null;
+                    }
+
+                    return value.ReferencedObject;
                 }
-			} while (!cacheMonitorAcquired);
-
-            try
-			{
-				if (!value.IsAlive)
-				{
-					// Collected entries are removed as soon as they are seen.
-					cache.Remove(key);
-					return null;
-				}
-
-				return value.ReferencedObject;
-			}
-			finally
-			{
-				System.Threading.Monitor.Exit(value);
-			}
+                finally
+                {
+                    System.Threading.Monitor.Exit(value);
+                }
             }
             finally
             {
@@ -406,7 +406,7 @@ namespace OblaVo.CSLAUtils.Session
             }
 		}
 
-        private static bool IsObjectInCache(CachedObject cacheItemBeforeLock)
+        private static bool IsMissingFromCache(CachedObject cacheItemBeforeLock)
         {
             return cacheItemBeforeLock == null;
         }

@@ -256,8 +256,7 @@ namespace OblaVo.CSLAUtils.Session
 		{
 			if (ListFetched != null)
 			{
-                ListFetchedEventHandler thisListFetched = this.ListFetched;
-                thisListFetched(this, new ListFetchedEventArgs(list));
+                this.ListFetched(this, new ListFetchedEventArgs(list));
 			}
 		}
 
@@ -881,7 +880,7 @@ namespace OblaVo.CSLAUtils.Session
 			{
 				// A missing key keeps 5.0; a value that fails to parse is swallowed by the empty
 				// catch and also keeps 5.0.
-				string paramText = (String)System.Configuration.ConfigurationManager.AppSettings["PagingTimeoutMins"];
+				string paramText = System.Configuration.ConfigurationManager.AppSettings["PagingTimeoutMins"];
 
 				if(paramText != null)
 				{
@@ -920,19 +919,19 @@ namespace OblaVo.CSLAUtils.Session
 			// The lock makes concurrent first calls build one session between them.
 			lock (mSessionLock)
 			{
-			if (mSession == null)
-			{
-				// Any Location other than exactly "Client", including a missing setting, gives a
-				// ServerSession.
-				if (Location == Client)
+				if (mSession == null)
 				{
-					mSession = new ClientSession();
+					// Any Location other than exactly "Client", including a missing setting, gives a
+					// ServerSession.
+					if (Location == Client)
+					{
+						mSession = new ClientSession();
+					}
+					else
+					{
+						mSession = new ServerSession();
+					}
 				}
-				else
-				{
-					mSession = new ServerSession();
-				}
-			}
 			}
 
 			return mSession;
