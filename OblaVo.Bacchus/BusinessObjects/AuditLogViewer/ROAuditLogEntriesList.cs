@@ -9,8 +9,6 @@ using OblaVo.CSLAUtils.Session;
 using OblaVo.Filters.Conditions;
 using OblaVo.QueryBuilder;
 
-using Conjunction = OblaVo.Filters.Conditions.Conjunction;
-
 namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 {
 
@@ -256,8 +254,8 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
                     // Recreate list to be passed
                     entryList = new ROAuditLogEntriesList();
                     entryList.Locked = false;
-                };
-            };
+                }
+            }
 
             // Call callback for the last, partial page, unless paging was cancelled
             if (!cancelNext && entryList.Count > 0)
@@ -316,17 +314,17 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
         /// </summary>
         private void Fetch(IDbConnection con, Criteria crit, string dbType)
         {
-            Conjunction crit2 = new Conjunction();
-            crit2.Junction = Junction.OR;
+            Conjunction idCondition = new Conjunction();
+            idCondition.Junction = Junction.OR;
             foreach(int id in crit.IDs)
             {
-                crit2.Add( new SimpleCondition(
+                idCondition.Add( new SimpleCondition(
                     "ROAuditLogEntry.ID", Operator.Equal,
                     new object[] {id}));
             }
 
             string SelectCommand = SQLBuilder.BuildSql("ROAuditLogEntry",
-                crit2, GetSelectFields());
+                idCondition, GetSelectFields());
 
             AdoHelper ah = AdoHelper.CreateHelper(dbType);
 

@@ -109,29 +109,29 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 		/// </summary>
 		private static String[] LoadEnumLabels(Type enumType, System.Enum instance, string resStringFormat)
 		{
-			FieldInfo[] fi = enumType.GetFields();
+			FieldInfo[] fields = enumType.GetFields();
 			// GetFields on an enum returns the instance field value__ first, then one static field
 			// per option, so the array has one slot less and the loop starts at 1.
-			String[] strList = new String[fi.Length - 1];
+			String[] labels = new String[fields.Length - 1];
 			String key;
-			for (int nIdx = 1; nIdx < fi.Length; nIdx++)
+			for (int nIdx = 1; nIdx < fields.Length; nIdx++)
 			{
 				// With resStringFormat "ActionType{0}", formatting the boxed enum value gives the
 				// option name, so an option named Create looks up key "ActionTypeCreate".
-				key = String.Format(resStringFormat, fi[nIdx].GetValue(instance));
-				strList[nIdx - 1] = Strings.GetResourceString(key); 
+				key = String.Format(resStringFormat, fields[nIdx].GetValue(instance));
+				labels[nIdx - 1] = Strings.GetResourceString(key); 
 			}
-			return strList;
+			return labels;
 		}
 		private static ArrayList PopulateActionTypeList()
 		{
-			ArrayList mActionList= new ArrayList();
+			ArrayList actionList= new ArrayList();
 			// Labels are added in enum field order, and Fetch indexes this list by the numeric
 			// ActionType value, so those lookups only match while the options are numbered 0, 1, 2
 			// and so on in declaration order.
 			foreach (String str in LoadEnumLabels(typeof(ActionType), new ActionType(), "ActionType{0}"))
-				mActionList.Add(str);
-			return mActionList;
+				actionList.Add(str);
+			return actionList;
 		}
 		/// <summary>
 		/// Built once per AppDomain from the culture current when the type first initializes, so
@@ -409,16 +409,16 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 				mModuleName = "General";
 			else
 			{
-				string s = String.Empty;
+				string moduleName = String.Empty;
 				if (moduleList != null)
 				{
-					ROModuleType m = moduleList.GetObjectByID(mModuleID);
-					if (m != null)
-						s = m.Name;
+					ROModuleType moduleType = moduleList.GetObjectByID(mModuleID);
+					if (moduleType != null)
+						moduleName = moduleType.Name;
 				}
 				// Stays empty when no list is given or the ID is not in it, for example because
 				// unlicensed modules were left out of it.
-				mModuleName = s;
+				mModuleName = moduleName;
 			}
 			mRecordFriendlyName = reader.GetString(2);
 			mRecordID = reader.GetInt32(3);

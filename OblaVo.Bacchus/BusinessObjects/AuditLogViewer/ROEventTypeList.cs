@@ -87,15 +87,15 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 			int nIdx;
 			// EventListLength must parse as an integer and equal the count of keys EventList1 to
 			// EventListN; a key with no resource string gives a null entry and Match then throws.
-			int eventList_Length = int.Parse(Strings.GetResourceString("EventListLength"));
-			string[] eventList = new string[eventList_Length];
+			int eventListLength = int.Parse(Strings.GetResourceString("EventListLength"));
+			string[] eventList = new string[eventListLength];
 
-			for (nIdx=1; nIdx<=eventList_Length; nIdx++)
+			for (nIdx=1; nIdx<=eventListLength; nIdx++)
 				eventList[nIdx-1] = Strings.GetResourceString("EventList"+nIdx.ToString());
 			
 
 			
-			string str_2,localString,key;
+			string label,localString,key;
 			short classType;
 			
 			// Parsing string of EventList resource string (ID,Name,ActionType,ModuleID,ActionSubType,ClassType,CategoryID)
@@ -128,19 +128,19 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 							str.Append(localString[nIdx++]);
 						str.Append(localString[nIdx]);
 						key=str.ToString();
-						ICustomizationServer iServer = ApplicationServerClientProxy.DefaultInstance().GetCustomizationServer();
-						str_2=iServer.GetLabelNoSession(
+						ICustomizationServer customizationServer = ApplicationServerClientProxy.DefaultInstance().GetCustomizationServer();
+						label=customizationServer.GetLabelNoSession(
 							IdentityUtils.GetCurrentUserConnectionID(),
 							new String(key.ToCharArray(),1,key.Length-2),
 							IdentityUtils.GetCurrentuserCulture(),false);
 						
-						localString = localString.Replace( key, str_2 );
+						localString = localString.Replace( key, label );
 						str.Remove(0,str.Length);
 
 						// Moves past the inserted label. For "{A}" at index 0 replaced by "xy",
 						// nIdx is 2 after the key is read, so 2-3+2+1 = 2, the end of the new
 						// text.
-						nIdx=nIdx-key.Length+str_2.Length+1;
+						nIdx=nIdx-key.Length+label.Length+1;
 					}
 
 

@@ -93,43 +93,43 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 		
 			char[] separator={','};
 
-			int i,nProfile=0;
-			string str_1="",str_2="",key;
-			string[] ss;
+			int moduleID,nProfile;
+			string name,label,key;
+			string[] fields;
 			// parsing strings in resource ModuelKeys ; each item is composed of (Name,ID of Module)
 			Locked = false; // enable list editing 
 			foreach( string s in moduleKeys)
 			{
 				// dividing
-				ss=s.Split(separator);
-				str_1=ss[0]; // name
-				i=int.Parse(ss[1]); // id
-				nProfile=int.Parse(ss[2]); // whether the module is sharable between profiles, or not
+				fields=s.Split(separator);
+				name=fields[0];
+				moduleID=int.Parse(fields[1]);
+				nProfile=int.Parse(fields[2]); // whether the module is sharable between profiles, or not
 
 				nIdx=0;
 				// Restoring resx strings
-				while ((nIdx<str_1.Length) && ((nIdx = str_1.IndexOf( '{',nIdx )) != -1) )
+				while ((nIdx<name.Length) && ((nIdx = name.IndexOf( '{',nIdx )) != -1) )
 				{
-					while (str_1[nIdx]!='}')
-						str.Append(str_1[nIdx++]);
-					str.Append(str_1[nIdx]);
+					while (name[nIdx]!='}')
+						str.Append(name[nIdx++]);
+					str.Append(name[nIdx]);
 					key=str.ToString();
-					ICustomizationServer iServer = ApplicationServerClientProxy.DefaultInstance().GetCustomizationServer();
-					str_2=iServer.GetLabelNoSession(
+					ICustomizationServer customizationServer = ApplicationServerClientProxy.DefaultInstance().GetCustomizationServer();
+					label=customizationServer.GetLabelNoSession(
 						IdentityUtils.GetCurrentUserConnectionID(),
 						new String(key.ToCharArray(),1,key.Length-2),
 						IdentityUtils.GetCurrentuserCulture(),false);
 							
-					str_1 = str_1.Replace( key, str_2 );
+					name = name.Replace( key, label );
 					str.Remove(0,str.Length);
 					// Puts the scan just after the label that was substituted, so a brace inside
 					// that label is searched too.
-					nIdx=nIdx-key.Length+str_2.Length+1;
+					nIdx=nIdx-key.Length+label.Length+1;
 				}
 
 				if (! c.IsIncidentsLicenced)
 					// special case to remove literals when incidents module is not licenced
-					switch (i)
+					switch (moduleID)
 					{
 						case (int)ModuleType.Incidents :
 						case (int)ModuleType.ERO :
@@ -149,12 +149,12 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 						case (int)ModuleType.ERODPPlugin:
 							// MetaSession is included a special profile ; see ModuleTypelist data list
 							if (nProfile == 1) 
-								List.Add( ROModuleType.GetROModuleType(i,str_1,nProfile));
+								List.Add( ROModuleType.GetROModuleType(moduleID,name,nProfile));
 							break;
 					}
 				else 
 					// standard handling
-					List.Add( ROModuleType.GetROModuleType(i,str_1,nProfile));
+					List.Add( ROModuleType.GetROModuleType(moduleID,name,nProfile));
 			}
 			Locked = true; // like before, the list must not be changed by cilent code
 

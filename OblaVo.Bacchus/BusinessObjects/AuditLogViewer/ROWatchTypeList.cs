@@ -80,15 +80,15 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 			int nIdx;
 			// IDs are numbered in the order items are added, from 1 up. Skipped lines do not use
 			// up a number, so IDs depend on licensing.
-			int i=1;
-			int watchList_Length = int.Parse(Strings.GetResourceString("WatchListLength"));
-			string[] watchList = new string[watchList_Length];
+			int nextID=1;
+			int watchListLength = int.Parse(Strings.GetResourceString("WatchListLength"));
+			string[] watchList = new string[watchListLength];
 
-			for (nIdx=1; nIdx<=watchList_Length; nIdx++)
+			for (nIdx=1; nIdx<=watchListLength; nIdx++)
 				watchList[nIdx-1] = Strings.GetResourceString("WatchList"+nIdx.ToString());
-			string str_1,localString,key;
+			string label,localString,key;
 			int moduleID,eventID;
-			string[] ss;
+			string[] subTypes;
 			ArrayList actionSubTypes = new ArrayList();
 			
 			// Parsing string of WatchList resource string (Name,ModuleID,EventID,ActionSubTypes)
@@ -108,17 +108,17 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 							str.Append(localString[nIdx++]);
 						str.Append(localString[nIdx]);
 						key=str.ToString();
-						ICustomizationServer iServer = ApplicationServerClientProxy.DefaultInstance().GetCustomizationServer();
+						ICustomizationServer customizationServer = ApplicationServerClientProxy.DefaultInstance().GetCustomizationServer();
 							
-						str_1=iServer.GetLabelNoSession(
+						label=customizationServer.GetLabelNoSession(
 							IdentityUtils.GetCurrentUserConnectionID(),
 							new String(key.ToCharArray(),1,key.Length-2),
 							IdentityUtils.GetCurrentuserCulture(),false);
 							
-						localString = localString.Replace( key, str_1 );
+						localString = localString.Replace( key, label );
 						str.Remove(0,str.Length);
 
-						nIdx=nIdx-key.Length+str_1.Length+1;
+						nIdx=nIdx-key.Length+label.Length+1;
 					}
 						
 					moduleID=int.Parse(m.Groups[2].Value);
@@ -131,9 +131,9 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 					// last field throws IndexOutOfRangeException.
 					if (key[nIdx]=='[')
 					{
-						ss=new String(key.ToCharArray(),1,key.Length-2).Split('-');
-						foreach(string sss in ss)
-							actionSubTypes.Add(int.Parse(sss));
+						subTypes=new String(key.ToCharArray(),1,key.Length-2).Split('-');
+						foreach(string subType in subTypes)
+							actionSubTypes.Add(int.Parse(subType));
 					}
 					else 
 						actionSubTypes.Add(int.Parse(key));
@@ -149,11 +149,11 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 								// With no incidents licence, the Meta module is also left out,
 								// along with Incidents, ERO and Order.
 								if (moduleID != (int)ModuleType.Meta )
-									List.Add(ROWatchType.GetWatchType(i++,moduleID,eventID,actionSubTypes,localString));
+									List.Add(ROWatchType.GetWatchType(nextID++,moduleID,eventID,actionSubTypes,localString));
                                 break;
 						}
 					else 
-						List.Add(ROWatchType.GetWatchType(i++,moduleID,eventID,actionSubTypes,localString));
+						List.Add(ROWatchType.GetWatchType(nextID++,moduleID,eventID,actionSubTypes,localString));
 					
 				}
 			}
@@ -165,7 +165,7 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 		/// </summary>
 		public ROWatchType GetWatchType(int moduleID,ArrayList actionSubTypes)
 		{
-			int ss=0;
+			int matchCount=0;
 			bool found;
 			// first we check the number of items found
 			foreach (ROWatchType o in List)
@@ -173,13 +173,13 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 				if (o.ActionSubTypes.Count == actionSubTypes.Count)
 				{
 					found=false;
-					ss=0;
+					matchCount=0;
 					for (int i=0;i< o.ActionSubTypes.Count;i++)
 					{
 						if ((int)o.ActionSubTypes[i] == (int)actionSubTypes[i])
-							ss++;
+							matchCount++;
 					}
-					if (ss == o.ActionSubTypes.Count)
+					if (matchCount == o.ActionSubTypes.Count)
 						found=true;
 					if (found && (o.ModuleID == moduleID))
 						return o;
