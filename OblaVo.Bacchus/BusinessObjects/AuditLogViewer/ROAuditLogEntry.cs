@@ -474,7 +474,7 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 		protected override void DataPortal_Fetch(object criteria)
 		{
 			
-			bool returnData;
+			bool isLoggingFeatureInstalled;
 			string connectionString;
 			string providerName;
 
@@ -486,7 +486,7 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 			// The connection string and provider for the audit database come from the application
 			// server for each fetch, not from the local configuration.
 			ServiceClient.ApplicationServerClientProxy.DefaultInstance().GetAuditLogSettings(
-				IdentityUtils.GetCurrentUserConnectionID(), out returnData,out connectionString,out providerName);
+				IdentityUtils.GetCurrentUserConnectionID(), out isLoggingFeatureInstalled,out connectionString,out providerName);
 
 
 

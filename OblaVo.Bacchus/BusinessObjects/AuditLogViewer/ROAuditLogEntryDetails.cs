@@ -161,7 +161,7 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 		protected override void DataPortal_Fetch(object criteria)
 		{
 
-			bool returnData;
+			bool isLoggingFeatureInstalled;
 			string connectionString;
 			string providerName;
 			// The ID is passed as a parameter, never concatenated into the SQL text.
@@ -169,7 +169,7 @@ namespace OblaVo.Bacchus.BusinessObjects.AuditLogViewer
 			Criteria c = criteria as Criteria;
 
 			ServiceClient.ApplicationServerClientProxy.DefaultInstance().GetAuditLogSettings(
-				IdentityUtils.GetCurrentUserConnectionID(), out returnData,out connectionString,out providerName);
+				IdentityUtils.GetCurrentUserConnectionID(), out isLoggingFeatureInstalled,out connectionString,out providerName);
 			IDataParameter p = DataAccess.ConnectionFactory.GetParameter("@ID", c.LogEntryID, null, providerName);
 						
 			using (IDbConnection conn = DataAccess.ConnectionFactory.GetConnection(connectionString,providerName))
